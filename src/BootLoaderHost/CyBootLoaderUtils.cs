@@ -1,3 +1,5 @@
+using Properties = NorleNo.Common.Tools.CyBootLoaderHost.Properties;
+
 namespace NorleNo.Common.Tools.BootLoaderHost
 {
     /// <summary>

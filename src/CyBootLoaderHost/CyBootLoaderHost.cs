@@ -13,6 +13,7 @@ using NorleNo.Common.Transport.GUI;
 
 using NorleNo.Common.Transport.Settings;
 using NorleNo.Framework;
+using NorleNo.Common.Tools.BootLoaderHost;
 
 namespace NorleNo.Common.Tools.CyBootLoaderHost
 {

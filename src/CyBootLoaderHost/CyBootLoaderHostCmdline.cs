@@ -10,7 +10,7 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Transport;
 using NorleNo.Common.Transport.DataTransfer;
 using NorleNo.Common.Transport.Settings;
-using NorleNo.Common.Utils;
+using NorleNo.Common.Tools.BootLoaderHost;
 using NorleNo.Common.Tools.CyBootLoaderHost.Properties;
 
 namespace NorleNo.Common.Tools.CyBootLoaderHost

@@ -8,11 +8,9 @@ using NorleNo.CyAutomation;
 using NorleNo.Common.Base;
 using NorleNo.Common.Transport;
 using NorleNo.Common.Transport.DataTransfer;
-using NorleNo.Common.Transport.Protocols;
 using NorleNo.Common.Transport.Settings;
 using NorleNo.Common.Transport.GUI;
-using NorleNo.Common.Utils;
-using NorleNo.Common.Information;
+using NorleNo.Common.Tools.BootLoaderHost;
 using NorleNo.Framework;
 using NorleNo.Common.Tools.CyBootLoaderHost.Properties;
 
@@ -86,6 +84,15 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
             m_activeApp = activeApp;
         }
 
+        /// <summary>
+        /// For the older main window, which hands the port and file to Execute; no security key,
+        /// active application unchanged, log messages dropped.
+        /// </summary>
+        public CyBootloaderHostController()
+            : this(null, null, null, 0, message => { }, null, null)
+        {
+        }
+
         #endregion
 
         #region public methods
@@ -116,11 +123,11 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
             }
             catch (Exception ex)
             {
-                // Any read failure is reported as a missing file. Returning here means
-                // m_actionComplete is never called, so the message loop in the command-line host
-                // keeps running.
+                // Any read failure is reported as a missing file. m_actionComplete is called before
+                // returning so that the host unlocks or exits.
                 m_logEvent(Resources.InvalidFileDoesNotExist + " File: " + m_cyacdFile);
                 m_logEvent(ex.Message);
+                m_actionComplete();
                 return;
             }
 
@@ -160,6 +167,29 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
                 m_actionComplete();
             });
 
+            StartWorker(action, progressUpdate, actionFinished);
+        }
+
+        /// <summary>
+        /// Runs the action on the given port and file in the worker; the caller shows the status,
+        /// tracks the progress and has saved the port options. finished gets the error code and
+        /// actionName.
+        /// </summary>
+        public void Execute(CyBootloadAction action, string status, string actionName,
+            ICyTransportHandler transportHandler, string cyacdFile,
+            CyBootLoaderUtils.CyBtldr_ProgressUpdate progressUpdate, Action<int, string> finished)
+        {
+            m_transportHandler = transportHandler;
+            m_cyacdFile = cyacdFile;
+            StartWorker(action, progressUpdate, (int err) => finished(err, actionName));
+        }
+
+        /// <summary>
+        /// Starts the worker thread that runs the action on m_transportHandler and m_cyacdFile
+        /// </summary>
+        private void StartWorker(CyBootloadAction action,
+            CyBootLoaderUtils.CyBtldr_ProgressUpdate progressUpdate, Action<int> actionFinished)
+        {
             // CommData transport communications struct
             CyTransportWrapper transportWrapper = new CyTransportWrapper(m_transportHandler,
                 m_logEvent);

@@ -1,4 +1,4 @@
-namespace NorleNo.Common.Tools.BootLoaderHost.Properties {
+namespace NorleNo.Common.Tools.CyBootLoaderHost.Properties {
     using System;
 
 
@@ -113,6 +113,15 @@ namespace NorleNo.Common.Tools.BootLoaderHost.Properties {
         internal static string ActionSucceededTime {
             get {
                 return ResourceManager.GetString("ActionSucceededTime", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} took {1} ms..
+        /// </summary>
+        internal static string ActionTime {
+            get {
+                return ResourceManager.GetString("ActionTime", resourceCulture);
             }
         }
         
@@ -311,7 +320,7 @@ namespace NorleNo.Common.Tools.BootLoaderHost.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The device is in bootloader mode but requires firmware..
+        ///   Looks up a localized string similar to The device is in bootloader mode but requires firmware. {0}.
         /// </summary>
         internal static string CYRET_ERR_BTLDR_MASK {
             get {
@@ -338,7 +347,7 @@ namespace NorleNo.Common.Tools.BootLoaderHost.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to An error occurred during communication. Verify that the device is correctly connected and you are running the correct bootloader or firmware for the device being communicated with..
+        ///   Looks up a localized string similar to An error occurred during communication. Verify that the device is correctly connected and you are running the correct bootloader or firmware for the device being communicated with. {0}.
         /// </summary>
         internal static string CYRET_ERR_COMM_MASK {
             get {
@@ -420,7 +429,7 @@ namespace NorleNo.Common.Tools.BootLoaderHost.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to An exception was thrown while processing your device request. Contact support..
+        ///   Looks up a localized string similar to An exception was thrown while processing your device request. Contact support. Error code: {0}.
         /// </summary>
         internal static string CYRET_ERR_UNKNOWN {
             get {
@@ -585,7 +594,7 @@ namespace NorleNo.Common.Tools.BootLoaderHost.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Bootloader Host communication experienced multiple errors. Verify device is properly connected and a supported, unlocked, device is being attempted to connect.
+        ///   Looks up a localized string similar to Bootloader Host communication experienced multiple errors. Verify device is properly connected and a supported, unlocked, device is being attempted to connect.{0}{1}{2}
         ///Try again..
         /// </summary>
         internal static string ErrorMultipleErrors {
@@ -649,7 +658,7 @@ namespace NorleNo.Common.Tools.BootLoaderHost.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Silicon Id:{0:X} Rev:{1} Is bootloader:{2} Chksum Typ:{3} Is Protection Setting:{4} Has Security Key:{5} ArrayIDs:{6}.
+        ///   Looks up a localized string similar to Device selected: {0}.
         /// </summary>
         internal static string EventDeviceSelected {
             get {
@@ -855,7 +864,7 @@ namespace NorleNo.Common.Tools.BootLoaderHost.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string holding the company name.
+        ///   Looks up a localized string similar to NorleNo.
         /// </summary>
         internal static string PluginCompany {
             get {

@@ -1,4 +1,4 @@
-namespace NorleNo.Common.Tools.BootLoaderHost.Properties {
+namespace NorleNo.Common.Tools.CyBootLoaderHost.Properties {
     
     
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]

@@ -8,12 +8,16 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
     using System.Drawing;
     using System.IO;
     using System.Windows.Forms;
-    using NorleNo.Common.Debugger.Transport;
+    using NorleNo.Common.Transport;
     using NorleNo.Common.Base;
     using NorleNo.Common.Base.Controls;
-    using NorleNo.Common.Debugger.Transport.Settings;
-    using NorleNo.Common.Debugger.Transport.DataTransfer;
-    using Resources = NorleNo.PSoC.PSoC3.CyBootLoaderHost.Properties.Resources;
+    using NorleNo.Common.Transport.Settings;
+    using NorleNo.Common.Transport.DataTransfer;
+    using NorleNo.Common.Tools.BootLoaderHost;
+    using NorleNo.Common.Tools.CyBootLoaderHost;
+    using NorleNo.Framework;
+    using CyBootLoaderUtils = NorleNo.Common.Tools.CyBootLoaderHost.CyBootLoaderUtils;
+    using Resources = NorleNo.Common.Tools.CyBootLoaderHost.Properties.Resources;
 
     /// <summary>
     /// The Boot Loader Host form.
@@ -274,14 +278,14 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             // 
             // m_menuOpen
             // 
-            this.m_menuOpen.Image = global::NorleNo.PSoC.PSoC3.CyBootLoaderHost.Properties.Resources.fileopen;
+            this.m_menuOpen.Image = global::NorleNo.Common.Tools.CyBootLoaderHost.Properties.Resources.fileopen;
             this.m_menuOpen.Name = "m_menuOpen";
             resources.ApplyResources(this.m_menuOpen, "m_menuOpen");
             this.m_menuOpen.Click += new EventHandler(this.m_btnBrowse_Click);
             // 
             // m_menuSave
             // 
-            this.m_menuSave.Image = global::NorleNo.PSoC.PSoC3.CyBootLoaderHost.Properties.Resources.save;
+            this.m_menuSave.Image = global::NorleNo.Common.Tools.CyBootLoaderHost.Properties.Resources.save;
             this.m_menuSave.Name = "m_menuSave";
             resources.ApplyResources(this.m_menuSave, "m_menuSave");
             this.m_menuSave.Click += new System.EventHandler(this.m_menuSave_Click);
@@ -316,21 +320,21 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             // 
             // m_menuProgram
             // 
-            this.m_menuProgram.Image = global::NorleNo.PSoC.PSoC3.CyBootLoaderHost.Properties.Resources.program;
+            this.m_menuProgram.Image = global::NorleNo.Common.Tools.CyBootLoaderHost.Properties.Resources.program;
             this.m_menuProgram.Name = "m_menuProgram";
             resources.ApplyResources(this.m_menuProgram, "m_menuProgram");
             this.m_menuProgram.Click += new EventHandler(this.m_btnProgram_Click);
             // 
             // m_menuVerify
             // 
-            this.m_menuVerify.Image = global::NorleNo.PSoC.PSoC3.CyBootLoaderHost.Properties.Resources.verify;
+            this.m_menuVerify.Image = global::NorleNo.Common.Tools.CyBootLoaderHost.Properties.Resources.verify;
             this.m_menuVerify.Name = "m_menuVerify";
             resources.ApplyResources(this.m_menuVerify, "m_menuVerify");
             this.m_menuVerify.Click += new EventHandler(this.m_btnVerify_Click);
             // 
             // m_menuEraseAll
             // 
-            this.m_menuEraseAll.Image = global::NorleNo.PSoC.PSoC3.CyBootLoaderHost.Properties.Resources.erase;
+            this.m_menuEraseAll.Image = global::NorleNo.Common.Tools.CyBootLoaderHost.Properties.Resources.erase;
             this.m_menuEraseAll.Name = "m_menuEraseAll";
             resources.ApplyResources(this.m_menuEraseAll, "m_menuEraseAll");
             this.m_menuEraseAll.Click += new EventHandler(this.m_btnEraseAll_Click);
@@ -342,7 +346,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             // 
             // m_menuAbort
             // 
-            this.m_menuAbort.Image = global::NorleNo.PSoC.PSoC3.CyBootLoaderHost.Properties.Resources.abort;
+            this.m_menuAbort.Image = global::NorleNo.Common.Tools.CyBootLoaderHost.Properties.Resources.abort;
             this.m_menuAbort.Name = "m_menuAbort";
             resources.ApplyResources(this.m_menuAbort, "m_menuAbort");
             this.m_menuAbort.Click += new EventHandler(this.m_btnAbort_Click);
@@ -359,7 +363,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             // 
             // m_menuTopics
             // 
-            this.m_menuTopics.Image = global::NorleNo.PSoC.PSoC3.CyBootLoaderHost.Properties.Resources.help;
+            this.m_menuTopics.Image = global::NorleNo.Common.Tools.CyBootLoaderHost.Properties.Resources.help;
             this.m_menuTopics.Name = "m_menuTopics";
             resources.ApplyResources(this.m_menuTopics, "m_menuTopics");
             this.m_menuTopics.Click += new EventHandler(this.m_menuTopics_Click);
@@ -454,7 +458,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             // m_btnOpen
             // 
             this.m_btnOpen.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.m_btnOpen.Image = global::NorleNo.PSoC.PSoC3.CyBootLoaderHost.Properties.Resources.fileopen;
+            this.m_btnOpen.Image = global::NorleNo.Common.Tools.CyBootLoaderHost.Properties.Resources.fileopen;
             resources.ApplyResources(this.m_btnOpen, "m_btnOpen");
             this.m_btnOpen.Name = "m_btnOpen";
             this.m_btnOpen.Click += new EventHandler(this.m_btnBrowse_Click);
@@ -467,7 +471,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             // m_btnProgram
             // 
             this.m_btnProgram.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.m_btnProgram.Image = global::NorleNo.PSoC.PSoC3.CyBootLoaderHost.Properties.Resources.program;
+            this.m_btnProgram.Image = global::NorleNo.Common.Tools.CyBootLoaderHost.Properties.Resources.program;
             resources.ApplyResources(this.m_btnProgram, "m_btnProgram");
             this.m_btnProgram.Margin = new System.Windows.Forms.Padding(6, 1, 0, 2);
             this.m_btnProgram.Name = "m_btnProgram";
@@ -476,7 +480,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             // m_btnVerify
             // 
             this.m_btnVerify.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.m_btnVerify.Image = global::NorleNo.PSoC.PSoC3.CyBootLoaderHost.Properties.Resources.verify;
+            this.m_btnVerify.Image = global::NorleNo.Common.Tools.CyBootLoaderHost.Properties.Resources.verify;
             resources.ApplyResources(this.m_btnVerify, "m_btnVerify");
             this.m_btnVerify.Name = "m_btnVerify";
             this.m_btnVerify.Click += new EventHandler(this.m_btnVerify_Click);
@@ -484,7 +488,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             // m_btnEraseAll
             // 
             this.m_btnEraseAll.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.m_btnEraseAll.Image = global::NorleNo.PSoC.PSoC3.CyBootLoaderHost.Properties.Resources.erase;
+            this.m_btnEraseAll.Image = global::NorleNo.Common.Tools.CyBootLoaderHost.Properties.Resources.erase;
             resources.ApplyResources(this.m_btnEraseAll, "m_btnEraseAll");
             this.m_btnEraseAll.Name = "m_btnEraseAll";
             this.m_btnEraseAll.Click += new EventHandler(this.m_btnEraseAll_Click);
@@ -497,7 +501,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             // m_btnAbort
             // 
             this.m_btnAbort.DisplayStyle = ToolStripItemDisplayStyle.Image;
-            this.m_btnAbort.Image = global::NorleNo.PSoC.PSoC3.CyBootLoaderHost.Properties.Resources.abort;
+            this.m_btnAbort.Image = global::NorleNo.Common.Tools.CyBootLoaderHost.Properties.Resources.abort;
             resources.ApplyResources(this.m_btnAbort, "m_btnAbort");
             this.m_btnAbort.Name = "m_btnAbort";
             this.m_btnAbort.Click += new EventHandler(this.m_btnAbort_Click);
@@ -774,7 +778,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
 
         private void m_menuAbout_Click(object sender, EventArgs e)
         {
-            CyBootLoaderAbout about = new CyBootLoaderAbout();
+            CyAboutBox about = new CyAboutBox(CyBootLoaderHostApp.GetCurrentApp().Plugins);
             about.ShowDialog();
         }
 
@@ -798,7 +802,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
 
         private void m_btnFilters_Click(object sender, EventArgs e)
         {
-            CyPortFilter form = new CyPortFilter();
+            CyPortFilter form = new CyPortFilter(BootLoaderHostSettings);
             DialogResult result = form.ShowDialog();
 
             if (result == DialogResult.OK)
@@ -1288,7 +1292,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
 
             foreach (ICyChannelMgr mgr in m_hwMgr.ChannelManagers)
             {
-                foreach (NorleNo.Common.Debugger.Transport.ICyTransportChannel channel in mgr.Channels)
+                foreach (NorleNo.Common.Transport.ICyTransportChannel channel in mgr.Channels)
                 {
                     // check if channel is already in table
                     missing = true;
