@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Tools.BootLoaderHost;
 using NorleNo.Common.Transport.GUI;
+using NorleNo.Framework;
 using NUnit.Framework;
 
 namespace NorleNo.Common.Tools.CyBootLoaderHost.Tests
@@ -309,6 +310,48 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost.Tests
             WhenOpen<CyPortFilter>(dialog => ((Button)dialog.Controls.Find("cyOkButton1", true)[0]).PerformClick());
             Find<Button>("m_btnFilters").PerformClick();
             CollectionAssert.AreEqual(new string[] { "I2C", "SPI" }, Protocols());
+        }
+
+        /// <summary>A program on PATH, or named by the variable, that writes what it was given into a file.</summary>
+        private static string FakeProgram(string name, string variable = null)
+        {
+            string dir = Path.Combine(TestSupport.Dir, "fakebin");
+            Directory.CreateDirectory(dir);
+            string program = Path.Combine(dir, name);
+            File.WriteAllText(program, "#!/bin/sh\necho \"$@\" > \"$0.out\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + program).WaitForExit();
+            File.Delete(program + ".out");
+            if (variable != null) Environment.SetEnvironmentVariable(variable, program);
+            else Environment.SetEnvironmentVariable("PATH", dir + ":" + Environment.GetEnvironmentVariable("PATH"));
+            return program + ".out";
+        }
+
+        [Test]
+        public void HelpTopicsReferenceGuideAndAbout()
+        {
+            Open();
+            string viewed = FakeProgram("viewer", "MONO_HELP_VIEWER");
+            Menu("m_menuTopics").PerformClick();
+            Assert.IsTrue(TestSupport.Pump(() => File.Exists(viewed)));
+            string install = CyApp.GetCurrentApp().InstallLocation;
+            StringAssert.StartsWith(Path.Combine(install, "documentation/help/bootloader_host.chm"), File.ReadAllText(viewed).Replace('\\', '/'));
+
+            string opened = FakeProgram("xdg-open");
+            Menu("m_menuReference").PerformClick();
+            Assert.IsTrue(TestSupport.Pump(() => File.Exists(opened)));
+            StringAssert.StartsWith(Path.Combine(install, "documentation", "system_reference_guide.pdf"), File.ReadAllText(opened));
+
+            string[] plugins = null;
+            WhenOpen<CyAboutBox>(about =>
+            {
+                ListView list = (ListView)about.Controls[0];
+                plugins = new string[list.Items.Count];
+                for (int i = 0; i < plugins.Length; i++) plugins[i] = list.Items[i].Text + " " + list.Items[i].SubItems[1].Text;
+                about.Close();
+            });
+            Menu("m_menuAbout").PerformClick();
+            Assert.AreEqual(2, plugins.Length);
+            Assert.AreEqual("Transport " + typeof(NorleNo.Common.Transport.CyTransportPlugin).Assembly.GetName().Version, plugins[0]);
         }
 
         private string[] Protocols()
