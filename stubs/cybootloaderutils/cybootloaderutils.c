@@ -131,7 +131,7 @@ static int do_row(const Link *k, int op, unsigned char *b, int dlen, int *first,
     sum = (256 - (sum & 0xFF)) & 0xFF;
     if (op == OP_ERASE) return transact(k, 0x34, hdr, 3, 0);
     if (op == OP_VERIFY) return row_checksum(k, hdr, sum);
-    while (k->limit > 7 && 10 + (unsigned int)rem > k->limit) {
+    while (rem > 0 && k->limit > 7 && 10 + (unsigned int)rem > k->limit) {
         int n = (int)k->limit - 7;
         if (n > rem) n = rem;
         if ((r = transact(k, 0x37, data + off, n, 0)) != 0) return r;

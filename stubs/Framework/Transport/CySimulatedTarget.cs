@@ -154,6 +154,7 @@ namespace NorleNo.Common.Transport
             {
                 case 0x38:
                     m_key = BitConverter.ToString(f, 4, len).Replace("-", "");
+                    m_rowBuffer.Clear();
                     answer.AddRange(BitConverter.GetBytes(SiliconId));
                     answer.Add(SiliconRevision);
                     answer.AddRange(Version);
