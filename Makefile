@@ -16,7 +16,7 @@ all:
 # Settings and the simulated target's flash file go to a fresh home folder under out/.
 test: all
 	rm -rf $(OUT)/home && mkdir -p $(OUT)/home
-	cd $(OUT)/tests && env -u XDG_CONFIG_HOME -u XDG_DATA_HOME HOME=$(OUT)/home \
+	@cd $(OUT)/tests && env -u XDG_CONFIG_HOME -u XDG_DATA_HOME HOME=$(OUT)/home \
 		LD_LIBRARY_PATH=$(OUT)/bin xvfb-run -a nunit-console -nologo -noshadow BootLoaderHost.Tests.dll \
 		| tee $(OUT)/tests/nunit.log; status=$${PIPESTATUS[0]}; \
 		sed -n 's/^Tests run: \([0-9]*\), Errors: \([0-9]*\), Failures: \([0-9]*\).*/echo "$$((\1-\2-\3)) passed, $$((\2+\3)) failed"/p' $(OUT)/tests/nunit.log | sh; \
