@@ -125,7 +125,7 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
             {
                 // Any read failure is reported as a missing file. m_actionComplete is called before
                 // returning so that the host unlocks or exits.
-                m_logEvent(Resources.InvalidFileDoesNotExist + " File: " + m_cyacdFile);
+                m_logEvent(String.Format(Resources.InvalidFileDoesNotExist, m_cyacdFile));
                 m_logEvent(ex.Message);
                 m_actionComplete();
                 return;
