@@ -45,6 +45,18 @@ namespace NorleNo.Common.Base
             DataRepository[plugin.PluginInfo.Guid.ToString()] = plugin;
         }
 
+        /// <summary>The plugin the current application keeps under the GUID, or null.</summary>
+        public static T GetAppPlugin<T>(Guid guid) where T : class
+        {
+            object plugin;
+            CyApp app = GetCurrentApp();
+            if (app != null && app.DataRepository.TryGetValue(guid.ToString(), out plugin))
+            {
+                return plugin as T;
+            }
+            return null;
+        }
+
         /// <summary>
         /// One settings object per type for the whole process, loaded on first use and saved
         /// when the process ends.

@@ -31,13 +31,7 @@ namespace NorleNo.Framework
         /// <summary>The plugin that the current application keeps under this GUID, or null.</summary>
         public static CyDocumentationPlugin GetAppPlugin()
         {
-            object plugin;
-            CyApp app = CyApp.GetCurrentApp();
-            if (app != null && app.DataRepository.TryGetValue(m_guid.ToString(), out plugin))
-            {
-                return plugin as CyDocumentationPlugin;
-            }
-            return null;
+            return CyApp.GetAppPlugin<CyDocumentationPlugin>(m_guid);
         }
 
         public void Init(NorleNoFramework framework)

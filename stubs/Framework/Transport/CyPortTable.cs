@@ -42,7 +42,7 @@ namespace NorleNo.Common.Transport.GUI
             m_list.Dock = DockStyle.Fill;
             m_list.Columns.Add("Port", 220);
             m_list.Columns.Add("Protocol", 80);
-            m_list.SelectedIndexChanged += delegate { if (!m_filling) Select(m_list.SelectedItems.Count > 0 ? (CyPort)m_list.SelectedItems[0].Tag : null); };
+            m_list.SelectedIndexChanged += delegate { if (!m_filling) SelectPort(m_list.SelectedItems.Count > 0 ? (CyPort)m_list.SelectedItems[0].Tag : null); };
             Controls.Add(m_list);
             SelectionChanged += selectionChanged;
             ApplyFilter();
@@ -61,7 +61,7 @@ namespace NorleNo.Common.Transport.GUI
             {
                 if (PassesFilter(port))
                 {
-                    ListViewItem item = new ListViewItem(new string[] { port.Channel.Name, port.Protocol.ToString().Replace("CyBtldrProtocol_", "") });
+                    ListViewItem item = new ListViewItem(new string[] { port.Channel.Name, CyPort.ShortName(port.Protocol) });
                     item.Tag = port;
                     m_list.Items.Add(item);
                     item.Selected = port == m_selected;
@@ -71,7 +71,7 @@ namespace NorleNo.Common.Transport.GUI
             m_filling = false;
             if (m_selected != null && m_list.SelectedItems.Count == 0)
             {
-                Select(null);
+                SelectPort(null);
             }
         }
 
@@ -91,7 +91,7 @@ namespace NorleNo.Common.Transport.GUI
             }
         }
 
-        private void Select(CyPort port)
+        private void SelectPort(CyPort port)
         {
             if (port == m_selected)
             {

@@ -87,7 +87,7 @@ namespace NorleNo.Common.Transport
             string report = String.Format("{0}: {1}", Name, m_acquired ? "acquired" : "not acquired");
             if (verbose)
             {
-                List<string> protocols = new List<CyAutoDbgProtocol>(SupportedProtocols).ConvertAll(p => p.ToString().Replace("CyBtldrProtocol_", ""));
+                List<string> protocols = new List<CyAutoDbgProtocol>(SupportedProtocols).ConvertAll(CyPort.ShortName);
                 report += Environment.NewLine + "Protocols: " + String.Join(", ", protocols);
                 foreach (ICyTransportTarget target in Targets)
                 {
@@ -218,19 +218,7 @@ namespace NorleNo.Common.Transport.DataTransfer
 
         public virtual CyErr Write(byte[] data)
         {
-            if (m_target == null)
-            {
-                return new CyErr("The port is not open");
-            }
-            if (data.Length > MaxTransferSize)
-            {
-                return new CyErr(String.Format("{0} bytes are more than one transfer of {1} bytes", data.Length, MaxTransferSize));
-            }
-            if (LineMatchesTarget())
-            {
-                m_target.Receive(data);
-            }
-            return CyErr.Ok;
+            return Deliver(data, LineMatchesTarget());
         }
 
         public virtual CyErr Read(byte[] buffer)
@@ -260,9 +248,22 @@ namespace NorleNo.Common.Transport.DataTransfer
 
         protected bool IsOpen { get { return m_target != null; } }
 
-        protected void Send(byte[] data)
+        /// <summary>Sends one transfer; the target gets it only when it can hear it.</summary>
+        protected CyErr Deliver(byte[] data, bool heard)
         {
-            m_target.Receive(data);
+            if (m_target == null)
+            {
+                return new CyErr("The port is not open");
+            }
+            if (data.Length > MaxTransferSize)
+            {
+                return new CyErr(String.Format("{0} bytes are more than one transfer of {1} bytes", data.Length, MaxTransferSize));
+            }
+            if (heard)
+            {
+                m_target.Receive(data);
+            }
+            return CyErr.Ok;
         }
 
         private bool LineMatchesTarget()
@@ -308,20 +309,11 @@ namespace NorleNo.Common.Transport.DataTransfer
 
         public CyErr I2cWrite(byte address, byte[] data)
         {
-            if (!IsOpen)
-            {
-                return new CyErr("The port is not open");
-            }
-            if (address != TARGET_ADDRESS)
+            if (IsOpen && address != TARGET_ADDRESS)
             {
                 return new CyErr(String.Format("No device acknowledged address 0x{0:X2}", address));
             }
-            if (data.Length > MaxTransferSize)
-            {
-                return new CyErr(String.Format("{0} bytes are more than one transfer of {1} bytes", data.Length, MaxTransferSize));
-            }
-            Send(data);
-            return CyErr.Ok;
+            return Deliver(data, true);
         }
 
         public CyErr I2cRead(byte address, byte[] buffer)

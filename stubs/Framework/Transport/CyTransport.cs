@@ -143,7 +143,13 @@ namespace NorleNo.Common.Transport
 
         public string Name
         {
-            get { return Channel.Name + " (" + Protocol.ToString().Replace("CyBtldrProtocol_", "") + ")"; }
+            get { return Channel.Name + " (" + ShortName(Protocol) + ")"; }
+        }
+
+        /// <summary>The protocol's name as people read it: UART, I2C, ...</summary>
+        public static string ShortName(CyAutoDbgProtocol protocol)
+        {
+            return protocol.ToString().Replace("CyBtldrProtocol_", "");
         }
 
         public string GetStatusReport()

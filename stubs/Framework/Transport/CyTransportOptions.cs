@@ -47,7 +47,7 @@ namespace NorleNo.Common.Transport.GUI
         /// <summary>The options of a protocol; null for one that has none (USB).</summary>
         public static CyTransportOptions ForProtocol(CyAutoDbgProtocol protocol, ICyTransportSettings settings)
         {
-            string name = protocol.ToString().Replace("CyBtldrProtocol_", "");
+            string name = CyPort.ShortName(protocol);
             CyTransportOptions options = new CyTransportOptions(name, settings);
             switch (protocol)
             {

@@ -26,13 +26,7 @@ namespace NorleNo.Common.Transport
         /// <summary>The loaded transport plugin of the current application, or null.</summary>
         public static CyTransportPlugin GetAppPlugin()
         {
-            object plugin;
-            CyApp app = CyApp.GetCurrentApp();
-            if (app != null && app.DataRepository.TryGetValue(m_guid.ToString(), out plugin))
-            {
-                return plugin as CyTransportPlugin;
-            }
-            return null;
+            return CyApp.GetAppPlugin<CyTransportPlugin>(m_guid);
         }
 
         /// <summary>The host program that loaded the plugin; null in a program of its own.</summary>
