@@ -1,5 +1,6 @@
 /* Stand-in for the maker's native cybootloaderutils library: reads a .cyacd file and
-   programs, erases or verifies its rows over the bootloader packet protocol. */
+   programs or verifies its rows, or erases the flash arrays it names, over the bootloader
+   packet protocol. */
 #define _POSIX_C_SOURCE 200809L
 #include <stdio.h>
 #include <stdlib.h>
@@ -114,13 +115,13 @@ static int row_checksum(const Link *k, const unsigned char *hdr, int want)
 static int do_row(const Link *k, int op, unsigned char *b, int dlen, int *first, int *last,
                   int *known)
 {
-    int arr = b[0], row = b[1] << 8 | b[2], i, r, sum = 0, off = 0, rem = dlen;
+    int arr = b[0], row = b[1] << 8 | b[2], i, r, sum = 0, off = 0, rem = dlen, fresh = !known[arr];
     unsigned char hdr[3];
     unsigned char *data = b + 5;
     hdr[0] = (unsigned char)arr;
     hdr[1] = (unsigned char)row;
     hdr[2] = (unsigned char)(row >> 8);
-    if (!known[arr]) {
+    if (fresh) {
         if ((r = transact(k, 0x32, hdr, 1, 4)) != 0) return r;
         first[arr] = g_rx[4] | g_rx[5] << 8;
         last[arr] = g_rx[6] | g_rx[7] << 8;
@@ -129,7 +130,15 @@ static int do_row(const Link *k, int op, unsigned char *b, int dlen, int *first,
     if (row < first[arr] || row > last[arr]) return ERR_ROW;
     for (i = 0; i < dlen; i++) sum += data[i];
     sum = (256 - (sum & 0xFF)) & 0xFF;
-    if (op == OP_ERASE) return transact(k, 0x34, hdr, 3, 0);
+    if (op == OP_ERASE) {
+        /* an array's first row erases all of it */
+        for (i = first[arr]; fresh && i <= last[arr]; i++) {
+            hdr[1] = (unsigned char)i;
+            hdr[2] = (unsigned char)(i >> 8);
+            if ((r = transact(k, 0x34, hdr, 3, 0)) != 0) return r;
+        }
+        return OK;
+    }
     if (op == OP_VERIFY) return row_checksum(k, hdr, sum);
     while (rem > 0 && k->limit > 7 && 10 + (unsigned int)rem > k->limit) {
         int n = (int)k->limit - 7;
