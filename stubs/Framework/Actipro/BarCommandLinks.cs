@@ -29,18 +29,14 @@ namespace ActiproSoftware.UIStudio.Bar
     /// <summary>A command's place in a menu; when merged, it goes by the link keyed MergeTargetKey.</summary>
     public class BarCommandLink
     {
-        public BarCommandLink(BarCommand command, bool beginGroup, string mergeTargetKey, BarMergeAction mergeAction)
+        public BarCommandLink(BarCommand command, string mergeTargetKey, BarMergeAction mergeAction)
         {
             Command = command;
-            BeginGroup = beginGroup;
             MergeTargetKey = mergeTargetKey;
             MergeAction = mergeAction;
         }
 
         public BarCommand Command { get; private set; }
-
-        /// <summary>A separator goes before the link.</summary>
-        public bool BeginGroup { get; private set; }
 
         public string MergeTargetKey { get; private set; }
 
@@ -48,7 +44,7 @@ namespace ActiproSoftware.UIStudio.Bar
 
         public virtual BarCommandLink Clone()
         {
-            return new BarCommandLink(Command, BeginGroup, MergeTargetKey, MergeAction);
+            return new BarCommandLink(Command, MergeTargetKey, MergeAction);
         }
     }
 
@@ -56,7 +52,7 @@ namespace ActiproSoftware.UIStudio.Bar
     public class BarPopupButtonLink : BarCommandLink
     {
         public BarPopupButtonLink(BarCommand command)
-            : base(command, false, null, BarMergeAction.Append)
+            : base(command, null, BarMergeAction.Append)
         {
             CommandLinks = new BarCommandLinkCollection();
         }

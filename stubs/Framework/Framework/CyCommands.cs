@@ -33,11 +33,6 @@ namespace NorleNo.Framework
                 return id;
             }
         }
-
-        public override string ToString()
-        {
-            return Key;
-        }
     }
 
     /// <summary>Commands of the designer application itself.</summary>
@@ -78,12 +73,6 @@ namespace NorleNo.Framework
 
     public class CyCommandClickedEventArgs : EventArgs
     {
-        public CyCommandClickedEventArgs(CyCommandID commandId)
-        {
-            CommandId = commandId;
-        }
-
-        public CyCommandID CommandId { get; private set; }
     }
 
     /// <summary>A menu entry; its image is cut from a registered image strip of square images.</summary>
@@ -92,12 +81,9 @@ namespace NorleNo.Framework
         private CyButtonCommand(CyCommandID id, string text, Image image)
             : base(id.Key, text)
         {
-            Id = id;
             Image = image;
             CanCustomizeCreate = true;
         }
-
-        public CyCommandID Id { get; private set; }
 
         public Image Image { get; private set; }
 
@@ -124,7 +110,7 @@ namespace NorleNo.Framework
 
         public BarCommandLink CreateCommandLink(bool beginGroup, CyCommandID mergeTarget, BarMergeAction mergeAction)
         {
-            return new BarCommandLink(this, beginGroup, mergeTarget.Key, mergeAction);
+            return new BarCommandLink(this, mergeTarget.Key, mergeAction);
         }
     }
 
@@ -134,11 +120,8 @@ namespace NorleNo.Framework
         private CyPopupButtonCommand(CyCommandID id, string text)
             : base(id.Key, text)
         {
-            Id = id;
             DefaultCommandLinks = new BarCommandLinkCollection();
         }
-
-        public CyCommandID Id { get; private set; }
 
         public BarCommandLinkCollection DefaultCommandLinks { get; private set; }
 
@@ -154,11 +137,8 @@ namespace NorleNo.Framework
     {
         public CyMenuBar(string name)
         {
-            Name = name;
             CommandLinks = new BarCommandLinkCollection();
         }
-
-        public string Name { get; private set; }
 
         public BarCommandLinkCollection CommandLinks { get; private set; }
     }

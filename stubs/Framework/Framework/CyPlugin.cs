@@ -31,15 +31,12 @@ namespace NorleNo.Framework
     {
         public CyPluginInfo(Type type, Guid guid, Version version, string name, string company, string description)
         {
-            Type = type;
             Guid = guid;
             Version = version;
             Name = name;
             Company = company;
             Description = description;
         }
-
-        public Type Type { get; private set; }
 
         public Guid Guid { get; private set; }
 

@@ -52,7 +52,7 @@ namespace NorleNo.Framework
             {
                 return false;
             }
-            entry.Item1.Execute(entry.Item2, this, new CyCommandClickedEventArgs(id));
+            entry.Item1.Execute(entry.Item2, this, new CyCommandClickedEventArgs());
             return true;
         }
 

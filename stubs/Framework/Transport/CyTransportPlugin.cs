@@ -29,12 +29,9 @@ namespace NorleNo.Common.Transport
             return CyApp.GetAppPlugin<CyTransportPlugin>(m_guid);
         }
 
-        /// <summary>The host program that loaded the plugin; null in a program of its own.</summary>
-        public NorleNoFramework Framework { get; private set; }
-
         public void Init(NorleNoFramework framework)
         {
-            Framework = framework;
+            // Needs nothing of the host program: the hardware is found once all plugins are loaded.
         }
 
         public void PostPluginsLoadedInit()
