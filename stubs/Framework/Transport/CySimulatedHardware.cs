@@ -66,7 +66,10 @@ namespace NorleNo.Common.Transport
             {
                 foreach (Type type in new Type[] { typeof(ICyI2cChannel), typeof(ICySpiChannel), typeof(ICyUsbChannel) })
                 {
-                    if (type.IsInstanceOfType(this)) yield return type;
+                    if (type.IsInstanceOfType(this))
+                    {
+                        yield return type;
+                    }
                 }
             }
         }
@@ -99,11 +102,12 @@ namespace NorleNo.Common.Transport
 
         public ICyTransportHandler CreateTransportHandler(CyAutoDbgProtocol protocol, ICyTransportSettings settings)
         {
+            CyTransportOptions options = CyTransportOptions.ForProtocol(protocol, settings);
             if (!SupportedProtocols.Contains(protocol))
             {
-                throw new ArgumentException(String.Format("{0} does not carry {1}", Name, protocol));
+                // Opening fails, as on hardware.
+                return new CyTransportHandler(protocol, options, String.Format("{0} does not carry {1}", Name, CyPort.ShortName(protocol)));
             }
-            CyTransportOptions options = CyTransportOptions.ForProtocol(protocol, settings);
             if (protocol == CyAutoDbgProtocol.CyBtldrProtocol_I2C)
             {
                 return new CyI2cTransportHandler(options);
@@ -156,12 +160,14 @@ namespace NorleNo.Common.Transport.DataTransfer
     public class CyTransportHandler : ICyTransportHandler
     {
         private const int READ_TIMEOUT_MS = 1000;
+        private readonly string m_openError;
         private CySimulatedTarget m_target;
 
-        public CyTransportHandler(CyAutoDbgProtocol protocol, CyTransportOptions options)
+        public CyTransportHandler(CyAutoDbgProtocol protocol, CyTransportOptions options, string openError = null)
         {
             Protocol = protocol;
             Options = options;
+            m_openError = openError;
         }
 
         public CyAutoDbgProtocol Protocol { get; private set; }
@@ -198,6 +204,10 @@ namespace NorleNo.Common.Transport.DataTransfer
 
         public CyErr Open()
         {
+            if (m_openError != null)
+            {
+                return new CyErr(m_openError);
+            }
             if (Options != null && !Options.ValidSettings)
             {
                 return new CyErr("The port options are not valid");
@@ -216,12 +226,12 @@ namespace NorleNo.Common.Transport.DataTransfer
             return CyErr.Ok;
         }
 
-        public virtual CyErr Write(byte[] data)
+        public CyErr Write(byte[] data)
         {
             return Deliver(data, LineMatchesTarget());
         }
 
-        public virtual CyErr Read(byte[] buffer)
+        public CyErr Read(byte[] buffer)
         {
             Stopwatch watch = Stopwatch.StartNew();
             int count = 0;
@@ -323,16 +333,6 @@ namespace NorleNo.Common.Transport.DataTransfer
                 return new CyErr(String.Format("Read from address 0x{0:X2} not acknowledged", address));
             }
             return CyErr.Ok;
-        }
-
-        public override CyErr Write(byte[] data)
-        {
-            return I2cWrite(SlaveAddress, data);
-        }
-
-        public override CyErr Read(byte[] buffer)
-        {
-            return I2cRead(SlaveAddress, buffer);
         }
     }
 }
