@@ -2,6 +2,7 @@
 // labelled fields whose values are kept in the settings as "Protocol.Name=value" lines.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Transport.Settings;
@@ -15,17 +16,12 @@ namespace NorleNo.Common.Transport.GUI
         private readonly string m_prefix;
         private readonly Dictionary<string, Control> m_fields = new Dictionary<string, Control>();
         private readonly Dictionary<string, Predicate<string>> m_validators = new Dictionary<string, Predicate<string>>();
-        private readonly TableLayoutPanel m_layout = new TableLayoutPanel();
         private readonly ErrorProvider m_errorProvider = new ErrorProvider();
 
         public CyTransportOptions(string protocolName, ICyTransportSettings settings)
         {
             m_prefix = protocolName + ".";
             m_settings = settings;
-            m_layout.ColumnCount = 2;
-            m_layout.AutoSize = true;
-            m_layout.Dock = DockStyle.Top;
-            Controls.Add(m_layout);
         }
 
         /// <summary>Raised on every edit of a field.</summary>
@@ -38,7 +34,10 @@ namespace NorleNo.Common.Transport.GUI
             {
                 foreach (string name in m_fields.Keys)
                 {
-                    if (!IsValid(name)) return false;
+                    if (!IsValid(name))
+                    {
+                        return false;
+                    }
                 }
                 return true;
             }
@@ -106,7 +105,10 @@ namespace NorleNo.Common.Transport.GUI
             List<string> lines = new List<string>();
             foreach (string line in (m_settings.PortOptions ?? "").Split('\n'))
             {
-                if (line.Length > 0 && !line.StartsWith(m_prefix)) lines.Add(line);
+                if (line.Length > 0 && !line.StartsWith(m_prefix))
+                {
+                    lines.Add(line);
+                }
             }
             foreach (KeyValuePair<string, Control> field in m_fields)
             {
@@ -137,7 +139,10 @@ namespace NorleNo.Common.Transport.GUI
             EventHandler changed = delegate
             {
                 m_errorProvider.SetError(field, IsValid(name) ? String.Empty : String.Format("{0} is not valid", label.TrimEnd(':')));
-                if (OnOptionsChanged != null) OnOptionsChanged(this, EventArgs.Empty);
+                if (OnOptionsChanged != null)
+                {
+                    OnOptionsChanged(this, EventArgs.Empty);
+                }
             };
             if (field is ComboBox)
             {
@@ -147,8 +152,11 @@ namespace NorleNo.Common.Transport.GUI
             {
                 field.TextChanged += changed;
             }
-            m_layout.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = AnchorStyles.Left });
-            m_layout.Controls.Add(field);
+            // Fixed places: Mono's ErrorProvider adds its icon to the field's parent.
+            int top = 3 + 27 * (m_fields.Count - 1);
+            Controls.Add(new Label { Text = label, AutoSize = true, Location = new Point(3, top + 3) });
+            field.Location = new Point(90, top);
+            Controls.Add(field);
         }
 
         private static void SetText(Control field, string value)
@@ -172,7 +180,10 @@ namespace NorleNo.Common.Transport.GUI
         {
             foreach (string line in (m_settings.PortOptions ?? "").Split('\n'))
             {
-                if (line.StartsWith(m_prefix + name + "=")) return line.Substring(m_prefix.Length + name.Length + 1);
+                if (line.StartsWith(m_prefix + name + "="))
+                {
+                    return line.Substring(m_prefix.Length + name.Length + 1);
+                }
             }
             return null;
         }
