@@ -59,13 +59,19 @@ namespace NorleNo.Common.Base
                 string digits = text.Substring(2);
                 foreach (char c in digits)
                 {
-                    if (!IsASCIIHexDigit(c)) return false;
+                    if (!IsASCIIHexDigit(c))
+                    {
+                        return false;
+                    }
                 }
                 return digits.Length > 0 && UInt64.TryParse(digits, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out value);
             }
             foreach (char c in text)
             {
-                if (c < '0' || c > '9') return false;
+                if (c < '0' || c > '9')
+                {
+                    return false;
+                }
             }
             return UInt64.TryParse(text, NumberStyles.None, CultureInfo.InvariantCulture, out value);
         }

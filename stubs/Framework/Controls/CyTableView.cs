@@ -88,7 +88,13 @@ namespace NorleNo.Common.Base.Controls
         internal void Attach(DataGridView grid)
         {
             m_grid = grid;
-            grid.CurrentCellChanged += delegate { if (!m_quiet) Sync(); };
+            grid.CurrentCellChanged += delegate
+            {
+                if (!m_quiet)
+                {
+                    Sync();
+                }
+            };
         }
 
         public CyTableViewRow SelectedItem

@@ -1,5 +1,5 @@
 // Stand-in for the maker's transport framework: the images of channels and targets, blank
-// placeholders drawn in code.
+// placeholders.
 using System.Drawing;
 
 namespace NorleNo.Common.Transport
@@ -8,7 +8,7 @@ namespace NorleNo.Common.Transport
     public sealed class CyTransportImage
     {
         private const int SIZE = 16;
-        private static readonly Bitmap s_strip = CreateStrip();
+        private static readonly Bitmap s_strip = new Bitmap(2 * SIZE, SIZE);
 
         public static readonly CyTransportImage DebugChannel = new CyTransportImage(0);
         public static readonly CyTransportImage DebugTarget = new CyTransportImage(1);
@@ -23,17 +23,5 @@ namespace NorleNo.Common.Transport
 
         /// <summary>The strip holding this image, SIZE pixels high, for ImageList.Images.AddStrip.</summary>
         public Image ImageList { get { return s_strip; } }
-
-        /// <summary>Channel: an outlined square; target: an outlined circle.</summary>
-        private static Bitmap CreateStrip()
-        {
-            Bitmap strip = new Bitmap(2 * SIZE, SIZE);
-            using (Graphics g = Graphics.FromImage(strip))
-            {
-                g.DrawRectangle(Pens.Gray, 2, 2, SIZE - 5, SIZE - 5);
-                g.DrawEllipse(Pens.Gray, SIZE + 2, 2, SIZE - 5, SIZE - 5);
-            }
-            return strip;
-        }
     }
 }

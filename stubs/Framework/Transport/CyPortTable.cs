@@ -30,7 +30,10 @@ namespace NorleNo.Common.Transport.GUI
                 {
                     foreach (CyAutoDbgProtocol protocol in channel.SupportedProtocols)
                     {
-                        if (protocols.Contains(protocol)) m_ports.Add(new CyPort(channel, protocol));
+                        if (protocols.Contains(protocol))
+                        {
+                            m_ports.Add(new CyPort(channel, protocol));
+                        }
                     }
                 }
             }
@@ -42,7 +45,13 @@ namespace NorleNo.Common.Transport.GUI
             m_list.Dock = DockStyle.Fill;
             m_list.Columns.Add("Port", 220);
             m_list.Columns.Add("Protocol", 80);
-            m_list.SelectedIndexChanged += delegate { if (!m_filling) SelectPort(m_list.SelectedItems.Count > 0 ? (CyPort)m_list.SelectedItems[0].Tag : null); };
+            m_list.SelectedIndexChanged += delegate
+            {
+                if (!m_filling)
+                {
+                    SelectPort(m_list.SelectedItems.Count > 0 ? (CyPort)m_list.SelectedItems[0].Tag : null);
+                }
+            };
             Controls.Add(m_list);
             SelectionChanged += selectionChanged;
             ApplyFilter();
