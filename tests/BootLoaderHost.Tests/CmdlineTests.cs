@@ -16,7 +16,7 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost.Tests
         }
 
         [Test]
-        public void ProgramThenVerifyInALaterRun_EraseThenVerifyFails()
+        public void ProgramThenVerifyInALaterRun_EraseClearsTheWholeArray()
         {
             string file = TestSupport.Cyacd("cmdline.cyacd", 4);
             string output = Action(file, "COM1", "CyBtldrProtocol_UART", "-program");
@@ -26,7 +26,8 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost.Tests
             StringAssert.Contains("The operation completed.", output);
 
             StringAssert.Contains("The operation completed.", Action(file, "COM1", "CyBtldrProtocol_UART", "-verify"));
-            StringAssert.Contains("The operation completed.", Action(file, "COM1", "CyBtldrProtocol_UART", "-erase"));
+            StringAssert.Contains("The operation completed.", Action(TestSupport.Cyacd("two.cyacd", 2), "COM1", "CyBtldrProtocol_UART", "-erase"));
+            StringAssert.DoesNotContain("0:0003=", File.ReadAllText(TestSupport.FlashFile));
             StringAssert.Contains("computes a different checksum", Action(file, "COM1", "CyBtldrProtocol_UART", "-verify"));
         }
 
@@ -84,6 +85,7 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost.Tests
             StringAssert.Contains("No command line argument to set channel", TestSupport.Run("-program", "-cyacd", file));
             StringAssert.Contains("Channel: NoSuchPort not found", Action(file, "NoSuchPort", "CyBtldrProtocol_UART", "-program"));
             StringAssert.Contains("CyBtldrProtocol_BLE is not a valid protocol", Action(file, "COM1", "CyBtldrProtocol_BLE", "-program"));
+            StringAssert.Contains("COM1 does not carry SPI", Action(file, "COM1", "CyBtldrProtocol_SPI", "-program"));
             StringAssert.Contains("Invalid security key", Action(file, "COM1", "CyBtldrProtocol_UART", "-program", "-setSecurityKey", "0x1000000000000"));
             StringAssert.Contains("Invalid app number: 3. Value must be either 1 or 2.", Action(file, "COM1", "CyBtldrProtocol_UART", "-program", "-setActiveApp", "3"));
             StringAssert.Contains("error reading the specified file", Action(Path.Combine(TestSupport.Dir, "missing.cyacd"), "COM1", "CyBtldrProtocol_UART", "-program"));

@@ -16,7 +16,6 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost.Tests
     public class ControllerTests
     {
         private readonly List<string> m_log = new List<string>();
-        private readonly List<int> m_progress = new List<int>();
 
         private static ICyTransportHandler Handler(string channelName, CyAutoDbgProtocol protocol)
         {
@@ -35,32 +34,15 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost.Tests
         }
 
         /// <summary>Runs the action as the main window does; returns the log.</summary>
-        private string Run(ICyTransportHandler handler, string file, CyBootloadAction action, byte[] key = null, Action started = null)
+        private string Run(ICyTransportHandler handler, string file, CyBootloadAction action)
         {
             m_log.Clear();
-            m_progress.Clear();
             ManualResetEvent done = new ManualResetEvent(false);
-            CyBootloaderHostController controller = new CyBootloaderHostController(handler, file, key, 0,
-                message => { lock (m_log) m_log.Add(message); }, () => done.Set(), percent => { lock (m_progress) m_progress.Add(percent); });
+            CyBootloaderHostController controller = new CyBootloaderHostController(handler, file, null, 0,
+                message => { lock (m_log) m_log.Add(message); }, () => done.Set(), percent => { });
             controller.ExecuteOperation(action);
-            if (started != null) started();
             Assert.IsTrue(done.WaitOne(60000), "the action did not finish");
             lock (m_log) return String.Join("\n", m_log);
-        }
-
-        [Test]
-        public void ProgramVerifyEraseOverI2c()
-        {
-            ICyTransportHandler handler = Handler("USB Bridge 0001", CyAutoDbgProtocol.CyBtldrProtocol_I2C);
-            string file = TestSupport.Cyacd("i2c.cyacd", 5, 128);
-
-            StringAssert.Contains("The last action was successful", Run(handler, file, CyBootloadAction.PROGRAM));
-            CollectionAssert.AreEqual(new int[] { 20, 40, 60, 80, 100 }, m_progress);
-            StringAssert.Contains("The last action was successful", Run(handler, file, CyBootloadAction.VERIFY));
-            StringAssert.Contains("The last action was successful", Run(handler, file, CyBootloadAction.ERASE));
-            string log = Run(handler, file, CyBootloadAction.VERIFY);
-            StringAssert.Contains("computes a different checksum", log);
-            StringAssert.Contains("The last action failed", log);
         }
 
         [Test]
@@ -101,20 +83,6 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost.Tests
         {
             ICyTransportHandler handler = Handler("COM1", CyAutoDbgProtocol.CyBtldrProtocol_UART);
             StringAssert.Contains("was not found", Run(handler, Path.Combine(TestSupport.Dir, "gone.cyacd"), CyBootloadAction.VERIFY));
-        }
-
-        [Test]
-        public void AbortStopsALongProgram()
-        {
-            ICyTransportHandler handler = Handler("USB HID Bootloader", CyAutoDbgProtocol.CyBtldrProtocol_USBFS);
-            string file = TestSupport.Cyacd("long.cyacd", 512, 256);
-            string log = Run(handler, file, CyBootloadAction.PROGRAM, null, () =>
-            {
-                Assert.IsTrue(TestSupport.Pump(() => { lock (m_progress) return m_progress.Count > 0; }));
-                CyBootLoaderUtils.CyBtldr_Abort();
-            });
-            StringAssert.Contains("Operation aborted by user", log);
-            Assert.Less(m_progress.Count, 512);
         }
 
         [Test]

@@ -149,7 +149,7 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost.Tests
             Assert.IsTrue(Button("m_btnProgram").Enabled);
             Assert.IsTrue(Menu("m_menuVerify").Enabled);
 
-            TextBox address = (TextBox)options.Controls[0].Controls[1];
+            TextBox address = (TextBox)options.Controls[1];
             address.Text = "zz";
             Assert.IsFalse(Button("m_btnProgram").Enabled);
             address.Text = "0x08";

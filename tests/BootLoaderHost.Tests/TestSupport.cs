@@ -75,9 +75,13 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost.Tests
             };
             using (Process process = Process.Start(info))
             {
-                string output = process.StandardOutput.ReadToEnd();
-                Assert.IsTrue(process.WaitForExit(60000), "bootloader_host.exe did not exit");
-                return output;
+                System.Threading.Tasks.Task<string> output = process.StandardOutput.ReadToEndAsync();
+                if (!process.WaitForExit(60000))
+                {
+                    process.Kill();
+                    Assert.Fail("bootloader_host.exe did not exit");
+                }
+                return output.Result;
             }
         }
 
