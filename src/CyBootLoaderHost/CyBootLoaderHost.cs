@@ -294,14 +294,15 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
             DialogResult dialogResult = m_saveFileDialog.ShowDialog();
             if (dialogResult == DialogResult.OK)
             {
-                TextWriter textWriter = new StreamWriter(m_saveFileDialog.FileName);
-                // Writes the log's visible lines one by one, using the default encoding of
-                // StreamWriter.
-                foreach (string lineText in m_txtLog.Lines)
+                using (TextWriter textWriter = new StreamWriter(m_saveFileDialog.FileName))
                 {
-                    textWriter.WriteLine(lineText);
+                    // Writes the log's visible lines one by one, using the default encoding of
+                    // StreamWriter.
+                    foreach (string lineText in m_txtLog.Lines)
+                    {
+                        textWriter.WriteLine(lineText);
+                    }
                 }
-                textWriter.Close();
             }
         }
 
@@ -332,14 +333,15 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
 
         private void m_btnFilters_Click(object sender, EventArgs e)
         {
-            CyPortFilter portFilter = new CyPortFilter(BootLoaderHostSettings);
-
-            DialogResult result = portFilter.ShowDialog();
-
-            // Apply the filter
-            if (result == DialogResult.OK)
+            using (CyPortFilter portFilter = new CyPortFilter(BootLoaderHostSettings))
             {
-                m_table.ApplyFilter();
+                DialogResult result = portFilter.ShowDialog();
+
+                // Apply the filter
+                if (result == DialogResult.OK)
+                {
+                    m_table.ApplyFilter();
+                }
             }
         }
 

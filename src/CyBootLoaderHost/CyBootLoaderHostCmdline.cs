@@ -196,10 +196,9 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
             portConfigArgs = new Dictionary<string, string>();
 
             int actions = 0;
-            // Unknown tokens are skipped silently by the default case. The result of
-            // AddCmdlineArgument is ignored, so a repeated key keeps its first value instead of
-            // failing; a repeated action key still increments actions and fails the exactly-one
-            // check.
+            // Unknown tokens are skipped silently by the default case. A repeated key with a value
+            // fails with the error of AddCmdlineArgument; a repeated action key increments actions
+            // and fails the exactly-one check.
             for (int i = 0; i < args.Length && err.IsOk; i++)
             {
                 switch (args[i])
@@ -232,7 +231,7 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
                         // another key, e.g. "-setPort -program" sets the port to "-program".
                         if ((i + 1) < args.Length)
                         {
-                            AddCmdlineArgument(generalArguments, args[i], args[i + 1]);
+                            err = AddCmdlineArgument(generalArguments, args[i], args[i + 1]);
                             i = i + 1;
                         }
                         else
@@ -246,7 +245,7 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
                         // portConfigArgs and the "-setPortConfig" token itself is not stored.
                         if ((i + 2) < args.Length)
                         {
-                            AddCmdlineArgument(portConfigArgs, args[i + 1], args[i + 2]);
+                            err = AddCmdlineArgument(portConfigArgs, args[i + 1], args[i + 2]);
                             i = i + 2;
                         }
                         else
@@ -260,9 +259,8 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
             }
 
 
-            // Runs even after an earlier parse error and overwrites it, so when both happen only
-            // this message is reported.
-            if (actions != 1)
+            // An earlier parse error stops the loop before every action is counted, so it stands.
+            if (err.IsOk && actions != 1)
             {
                 err = new CyErr("Expected exactly one action (-program, -erase, -verify)");
             }
@@ -377,13 +375,12 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
                         }
                     }
 
-                    // After a duplicate is found, a successful AcquireChannel overwrites the
-                    // duplicate error, so the first match is still used.
-                    if (used)
+                    // A duplicate error stands: the channel is then not acquired.
+                    if (used && err.IsOk)
                     {
                         err = channel.AcquireChannel();
                     }
-                    else
+                    else if (!used)
                     {
                         err = new CyErr(String.Format("Channel: {0} not found",
                             channelName));
