@@ -719,7 +719,8 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
                 else
                 {
                     m_lblDeviceStatus.Text = string.Empty;
-                    LogEvent(string.Format(Resources.EventDeviceSelected, channel.Name));
+                    m_transportData = null;
+                    LogEvent(err.Message);
                 }
             }
             else
@@ -1048,9 +1049,11 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             // than one protocol.
             m_cboProtocol.Enabled = m_cboProtocol.Items.Count > 1;
             m_cboProtocol.Visible = true;
-            // Index 0 needs at least one recognised protocol. With an empty list, ComboBox throws
-            // ArgumentOutOfRangeException.
-            m_cboProtocol.SelectedIndex = 0;
+            // With no recognised protocol nothing is selected.
+            if (m_cboProtocol.Items.Count > 0)
+            {
+                m_cboProtocol.SelectedIndex = 0;
+            }
             m_cboProtocol.SelectedIndexChanged += new EventHandler(m_cboProtocol_SelectedIndexChanged);
         }
 
