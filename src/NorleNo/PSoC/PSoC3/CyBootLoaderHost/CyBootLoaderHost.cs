@@ -758,12 +758,13 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             if (result == DialogResult.OK)
             {
                 // StreamWriter overwrites an existing file and writes UTF-8 by default.
-                TextWriter writer = new StreamWriter(m_saveFileDialog.FileName);
-                foreach (string line in m_txtLog.Lines)
+                using (TextWriter writer = new StreamWriter(m_saveFileDialog.FileName))
                 {
-                    writer.WriteLine(line);
+                    foreach (string line in m_txtLog.Lines)
+                    {
+                        writer.WriteLine(line);
+                    }
                 }
-                writer.Close();
             }
         }
 
@@ -805,6 +806,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
         {
             CyPortFilter form = new CyPortFilter(BootLoaderHostSettings);
             DialogResult result = form.ShowDialog();
+            form.Dispose();
 
             if (result == DialogResult.OK)
             {
