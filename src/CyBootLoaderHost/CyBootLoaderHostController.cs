@@ -106,11 +106,11 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
             string actionName = action.ToString().ToLowerInvariant();
 
             // Timing covers reading the file, saving the settings and the whole worker run.
-            m_watch = System.Diagnostics.Stopwatch.StartNew();
+            m_watch = Stopwatch.StartNew();
             m_logEvent(String.Format(Resources.EventStarted, actionName));
 
             // Open the cyacd file to find the total number of rows and thus the step size of the progress bar
-            // Must be opened here because because file cannot be opened in CyBootLoaderUtils
+            // Must be opened here because file cannot be opened in CyBootLoaderUtils
             int totalRows;
             try
             {
@@ -229,30 +229,30 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
         private void ThreadExecute(object data)
         {
             int err = 0;
-            CyBootloaderHostData bootloaderDate = (CyBootloaderHostData)data;
+            CyBootloaderHostData bootloaderData = (CyBootloaderHostData)data;
 
             // Execute the action specified
-            switch (bootloaderDate.Action)
+            switch (bootloaderData.Action)
             {
                 case CyBootloadAction.PROGRAM:
                     {
                         // CommData is passed by ref, so changes the utils make are written back
                         // into the data object.
-                        err = CyBootLoaderUtils.CyBtldr_Program(bootloaderDate.FilePath, bootloaderDate.SecurityKey, 
-                            bootloaderDate.ApplicationNumber, ref bootloaderDate.CommData, bootloaderDate.ProgressUpdate);
+                        err = CyBootLoaderUtils.CyBtldr_Program(bootloaderData.FilePath, bootloaderData.SecurityKey, 
+                            bootloaderData.ApplicationNumber, ref bootloaderData.CommData, bootloaderData.ProgressUpdate);
                         break;
                     }
                 case CyBootloadAction.ERASE:
                     {
                         // Erase and verify do not receive the active application number.
-                        err = CyBootLoaderUtils.CyBtldr_Erase(bootloaderDate.FilePath, bootloaderDate.SecurityKey,
-                            ref bootloaderDate.CommData, bootloaderDate.ProgressUpdate);
+                        err = CyBootLoaderUtils.CyBtldr_Erase(bootloaderData.FilePath, bootloaderData.SecurityKey,
+                            ref bootloaderData.CommData, bootloaderData.ProgressUpdate);
                         break;
                     }
                 case CyBootloadAction.VERIFY:
                     {
-                        err = CyBootLoaderUtils.CyBtldr_Verify(bootloaderDate.FilePath, bootloaderDate.SecurityKey,
-                            ref bootloaderDate.CommData, bootloaderDate.ProgressUpdate);
+                        err = CyBootLoaderUtils.CyBtldr_Verify(bootloaderData.FilePath, bootloaderData.SecurityKey,
+                            ref bootloaderData.CommData, bootloaderData.ProgressUpdate);
                         break;
                     }
                 // For an unknown action, err stays 0, so the finish callback reports success.
@@ -261,9 +261,9 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
             }
 
             // Notify that operation is complete
-            if (bootloaderDate.ActionFinished != null)
+            if (bootloaderData.ActionFinished != null)
             {
-                bootloaderDate.ActionFinished(err);
+                bootloaderData.ActionFinished(err);
             }
         }
 
