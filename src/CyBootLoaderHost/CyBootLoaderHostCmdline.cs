@@ -388,7 +388,7 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
                 }
                 else
                 {
-                    err = new CyErr(String.Format("No command line argument to set channel"));
+                    err = new CyErr("No command line argument to set channel");
                 }
             }
 
@@ -416,7 +416,7 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
                 }
                 else
                 {
-                    err = new CyErr(String.Format("No command line argument to set protocol"));
+                    err = new CyErr("No command line argument to set protocol");
                 }
             }
 
@@ -479,9 +479,9 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
 
             if (success)
             {
-                securityKey = new byte[6];
+                securityKey = new byte[CyBootloaderHostController.SECURITY_KEY_LENGTH];
 
-                for (int i = 5; i >= 0; i--)
+                for (int i = securityKey.Length - 1; i >= 0; i--)
                 {
                     securityKey[i] = (byte)(keyNum);
                     keyNum = keyNum >> 8;
@@ -530,9 +530,9 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
         {
             // The time is on a 12-hour clock with AM/PM, and there is no date.
             string now = DateTime.Now.ToString("hh:mm:ss tt - ");
-            string date = now + message;
+            string line = now + message;
 
-            Console.Out.WriteLine(date);
+            Console.Out.WriteLine(line);
         }
 
     }
