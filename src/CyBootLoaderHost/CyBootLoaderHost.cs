@@ -79,11 +79,11 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
                 byte b = (byte)securityKey;
                 securityKey >>= 8;
                 m_scrtKeyTextBoxes[index].Text = b.ToString("X2");
-                // Boxes take the checkbox state as it is now. Line 78 then restores the saved
-                // value, and its CheckedChanged handler re-syncs them only if that value differs.
+                // Boxes take the checkbox state as it is now. The line after the loop restores the
+                // saved value, and its CheckedChanged handler re-syncs them only if that value differs.
                 m_scrtKeyTextBoxes[index].Enabled = m_chkboxUseScrtKey.Checked;
                 m_scrtKeyTextBoxes[index].TextChanged += ScrtKeyTextChanged;
-                m_scrtKeyTextBoxes[index].Validating += ScrtkeyValidator;
+                m_scrtKeyTextBoxes[index].Validating += ScrtKeyValidator;
                 m_scrtKeyTextBoxes[index].Validated += ScrtKeyValidated;
             }
             m_chkboxUseScrtKey.Checked = BootLoaderHostSettings.UseSecurityKey;
@@ -109,9 +109,9 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
             if (port != null)
             {
                 // Create a new transport handler based on the selected port
-                if (e.Err.IsOk)
+                if (err.IsOk)
                 {
-                    handler = e.Port.CreateTransportHandler(BootLoaderHostSettings);
+                    handler = port.CreateTransportHandler(BootLoaderHostSettings);
                     LogEvent(String.Format(Properties.Resources.EventDeviceSelected, port.Name) + Environment.NewLine + port.GetStatusReport());
                 }
                 else
@@ -186,16 +186,16 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
             UpdateCommandEnablement();
         }
 
-        private void ScrtkeyValidator(object sender, System.ComponentModel.CancelEventArgs args)
+        private void ScrtKeyValidator(object sender, System.ComponentModel.CancelEventArgs args)
         {
             TextBox tbox = sender as TextBox;
-            String tag = tbox.Text;
-            if (String.IsNullOrEmpty(tag) || tag.Length != 2 || !CyBasic.IsASCIIHexDigit(tag[0]) || !CyBasic.IsASCIIHexDigit(tag[1]))
+            String text = tbox.Text;
+            if (String.IsNullOrEmpty(text) || text.Length != 2 || !CyBasic.IsASCIIHexDigit(text[0]) || !CyBasic.IsASCIIHexDigit(text[1]))
             {
                 // Cancelling keeps focus in the box until it holds exactly two hex digits.
                 args.Cancel = true;
                 m_errorProvider.SetIconAlignment(lblScrtKeyHex, ErrorIconAlignment.BottomLeft);
-                m_errorProvider.SetError(lblScrtKeyHex, String.Format(Properties.Resources.ErrorInvalidHex, tag));
+                m_errorProvider.SetError(lblScrtKeyHex, String.Format(Properties.Resources.ErrorInvalidHex, text));
                 tbox.SelectAll();
             }
         }
@@ -369,7 +369,7 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
                 foreach (TextBox tbox in m_scrtKeyTextBoxes)
                 {
                     tbox.TextChanged -= ScrtKeyTextChanged;
-                    tbox.Validating -= ScrtkeyValidator;
+                    tbox.Validating -= ScrtKeyValidator;
                     tbox.Validated -= ScrtKeyValidated;
                 }
 
