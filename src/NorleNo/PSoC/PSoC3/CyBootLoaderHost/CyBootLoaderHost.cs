@@ -80,7 +80,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
         private string m_helpFile;
         private CyTransportMgr m_hwMgr;
         private CyThreadSynchronizer m_threadMgr;
-        private ICyTransportHandler m_transportData;
+        private ICyTransportHandler m_transportHandler;
         private ToolStrip m_toolStrip;
         private ToolStripButton m_btnProgram;
         private ToolStripButton m_btnEraseAll;
@@ -105,7 +105,6 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
         private Label m_lblNoConfig;
         private ComboBox m_cboProtocol;
         private CyBootloaderHostController m_controller;
-        private object m_lck = new object();
 
         #endregion Private Fields
 
@@ -144,13 +143,13 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
 
                 // The options control belongs to the transport handler, so its change handler is
                 // removed explicitly.
-                if (m_transportData != null && m_transportData.Options != null)
+                if (m_transportHandler != null && m_transportHandler.Options != null)
                 {
-                    m_transportData.Options.OnOptionsChanged -= new EventHandler(HandleTransportOptionsChanged);
+                    m_transportHandler.Options.OnOptionsChanged -= new EventHandler(HandleTransportOptionsChanged);
                 }
 
                 m_controller = null;
-                m_transportData = null;
+                m_transportHandler = null;
                 m_hwMgr = null;
                 m_threadMgr = null;
                 
@@ -596,7 +595,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             m_threadMgr = new CyThreadSynchronizer(this);
 
             m_hwMgr = CyTransportPlugin.GetAppPlugin().TransportManager;
-            m_transportData = null;
+            m_transportHandler = null;
 
             m_controller = new CyBootloaderHostController();
             ImageList images = new ImageList();
@@ -680,7 +679,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
 
         private void Selection_SelectionChanged(object sender, CyTableViewSelectionEventArgs<CyTableViewRow> e)
         {
-            // This must run while m_transportData still refers to the old handler. Otherwise the
+            // This must run while m_transportHandler still refers to the old handler. Otherwise the
             // old options control would stay in the group box, keep its change handler and lose
             // its unsaved settings.
             RemoveCurrentSettings();
@@ -703,11 +702,11 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
 
                 if (err.IsOk)
                 {
-                    m_lblDeviceStatus.Text = channel.GetStatusReport(true);;
+                    m_lblDeviceStatus.Text = channel.GetStatusReport(true);
                     UpdateAvailableProtocols(channel);
 
                     // With no protocol selected, an empty string is passed on, and
-                    // UpdateDeviceConfiguration then clears m_transportData.
+                    // UpdateDeviceConfiguration then clears m_transportHandler.
                     string selectedProtocol =
                         m_cboProtocol.SelectedItem != null
                         ? m_cboProtocol.SelectedItem.ToString()
@@ -719,7 +718,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
                 else
                 {
                     m_lblDeviceStatus.Text = string.Empty;
-                    m_transportData = null;
+                    m_transportHandler = null;
                     LogEvent(err.Message);
                 }
             }
@@ -792,7 +791,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             try
             {
                 // If this is done by a process, then it stays open while the main processes exits
-                System.Diagnostics.Process.Start(referencePath);
+                Process.Start(referencePath);
             }
             catch (Exception)
             {
@@ -812,7 +811,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             {
                 foreach (CyTableViewRow row in m_tableView.Rows)
                 {
-                    UpateRowVisibility(row);
+                    UpdateRowVisibility(row);
                 }
 
                 if (m_tableView.Selection.SelectedItem != null && m_tableView.Selection.SelectedItem.Visible == false)
@@ -844,9 +843,9 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
                 BootLoaderHostSettings.SelectedDevice = m_tableView.Selection.SelectedItem.Cells[0].Value.ToString();
             }
 
-            if (m_transportData != null && m_transportData.Options != null)
+            if (m_transportHandler != null && m_transportHandler.Options != null)
             {
-                m_transportData.Options.SaveSettings();
+                m_transportHandler.Options.SaveSettings();
             }
         }
         #endregion Form Events Handling
@@ -910,7 +909,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
 
             m_tableView.Rows.Add(row);
             // The current filter is applied as each row is added, so new ports respect it.
-            UpateRowVisibility(row);
+            UpdateRowVisibility(row);
 
             if (select)
             {
@@ -948,11 +947,11 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
                 }
                 err = new CyErr(string.Format(Resources.ErrorFile, file));
             }
-            else if (m_transportData == null)
+            else if (m_transportHandler == null)
             {
                 err = new CyErr("No port data is selected");
             }
-            else if (m_transportData.Options != null && !m_transportData.Options.ValidSettings)
+            else if (m_transportHandler.Options != null && !m_transportHandler.Options.ValidSettings)
             {
                 err = new CyErr(Resources.ErrorPortSettings);
             }
@@ -995,12 +994,12 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             }
             m_btnProgram.Enabled = actions;
             m_btnEraseAll.Enabled = actions;
-            m_btnVerify.Enabled = (!actions) ? false : isCyacdFile;
+            m_btnVerify.Enabled = actions && isCyacdFile;
             m_btnAbort.Enabled = abort;
 
             m_menuProgram.Enabled = actions;
             m_menuEraseAll.Enabled = actions;
-            m_menuVerify.Enabled = (!actions) ? false : isCyacdFile;
+            m_menuVerify.Enabled = actions && isCyacdFile;
             m_menuAbort.Enabled = abort;
         }
 
@@ -1008,9 +1007,9 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
         {
             m_tableView.Enabled = enable;
             m_btnFilters.Enabled = enable;
-            if (m_transportData != null && m_transportData.Options != null)
+            if (m_transportHandler != null && m_transportHandler.Options != null)
             {
-                m_transportData.Options.Enabled = enable;
+                m_transportHandler.Options.Enabled = enable;
             }
             m_txtFile.Enabled = enable;
             m_btnBrowse.Enabled = enable;
@@ -1061,13 +1060,13 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
 
         private void RemoveCurrentSettings()
         {
-            if (m_transportData != null && m_transportData.Options != null)
+            if (m_transportHandler != null && m_transportHandler.Options != null)
             {
                 // Remove reference to options control when changing wrappers 
-                m_transportData.Options.OnOptionsChanged -= new EventHandler(HandleTransportOptionsChanged);
+                m_transportHandler.Options.OnOptionsChanged -= new EventHandler(HandleTransportOptionsChanged);
                 // Save old Settings
-                m_transportData.Options.SaveSettings();
-                m_grpIfaceOptions.Controls.Remove(m_transportData.Options);
+                m_transportHandler.Options.SaveSettings();
+                m_grpIfaceOptions.Controls.Remove(m_transportHandler.Options);
             }
         }
 
@@ -1078,31 +1077,31 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             {
                 // The I2C handler is wrapped before use, while the SPI and USB handlers are used
                 // as returned.
-                CyI2cTransportHandler wrapper = (channel as ICyI2cChannel).GetTransportHandler(settings);
-                m_transportData = new CyI2cTransportWrapper(wrapper);
+                CyI2cTransportHandler handler = (channel as ICyI2cChannel).GetTransportHandler(settings);
+                m_transportHandler = new CyI2cTransportWrapper(handler);
             }
             else if (protocol == PROTOCOL_SPI)
             {
-                m_transportData = (channel as ICySpiChannel).GetTransportHandler(settings);
+                m_transportHandler = (channel as ICySpiChannel).GetTransportHandler(settings);
             }
             else if (protocol == PROTOCOL_USB)
             {
-                m_transportData = (channel as ICyUsbChannel).GetTransportHandler(settings);
+                m_transportHandler = (channel as ICyUsbChannel).GetTransportHandler(settings);
             }
             else
             {
-                m_transportData = null;
+                m_transportHandler = null;
             }
 
-            if (m_transportData != null && m_transportData.Options != null)
+            if (m_transportHandler != null && m_transportHandler.Options != null)
             {
-                m_transportData.Options.Dock = DockStyle.Fill;
-                m_grpIfaceOptions.Controls.Add(m_transportData.Options);
+                m_transportHandler.Options.Dock = DockStyle.Fill;
+                m_grpIfaceOptions.Controls.Add(m_transportHandler.Options);
                 // The subscription is paired with the removal in RemoveCurrentSettings and in
                 // Dispose.
-                m_transportData.Options.OnOptionsChanged += new EventHandler(HandleTransportOptionsChanged);
+                m_transportHandler.Options.OnOptionsChanged += new EventHandler(HandleTransportOptionsChanged);
             }
-            else if (m_transportData != null && m_transportData.Options == null)
+            else if (m_transportHandler != null && m_transportHandler.Options == null)
             {
                 // A handler without an options control shows the placeholder label instead.
                 // Selection_SelectionChanged hides that label before reconfiguring.
@@ -1118,7 +1117,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
         /// Updates the visibility of a row based on filter
         /// </summary>
         /// <param name="row"></param>
-        private void UpateRowVisibility(CyTableViewRow row)
+        private void UpdateRowVisibility(CyTableViewRow row)
         {
             ICyTransportChannel channel = (ICyTransportChannel)row.Tag;
             // A channel is shown if any of its interfaces is enabled in the filter. Once one check
@@ -1143,9 +1142,9 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
                     UInt32 value;
                     // Every target must match the PID and VID that are set. A channel with no
                     // targets passes, and an empty filter string is not checked at all.
-                    foreach(ICyTransportTarget temp in channel.Targets)
+                    foreach(ICyTransportTarget target in channel.Targets)
                     {
-                        ICyUsbTarget device = (ICyUsbTarget)temp;
+                        ICyUsbTarget device = (ICyUsbTarget)target;
                         if (!string.IsNullOrEmpty(BootLoaderHostSettings.FilterUsbPid))
                         {
                             CyBasic.ParseUnsignedInteger(BootLoaderHostSettings.FilterUsbPid, out value);
@@ -1200,12 +1199,12 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
             m_progressBarProgress = 0.0;
 
             // Current port options are persisted before the controller starts using the handler.
-            if (m_transportData.Options != null)
+            if (m_transportHandler.Options != null)
             {
-                m_transportData.Options.SaveSettings();
+                m_transportHandler.Options.SaveSettings();
             }
 
-            m_controller.Execute(action, status, actionName, m_transportData, m_txtFile.Text,
+            m_controller.Execute(action, status, actionName, m_transportHandler, m_txtFile.Text,
                 ProgressUpdate, ActionFinished);
         }
 
@@ -1297,7 +1296,7 @@ namespace NorleNo.PSoC.PSoC3.CyBootLoaderHost
 
             foreach (ICyChannelMgr mgr in m_hwMgr.ChannelManagers)
             {
-                foreach (NorleNo.Common.Transport.ICyTransportChannel channel in mgr.Channels)
+                foreach (ICyTransportChannel channel in mgr.Channels)
                 {
                     // check if channel is already in table
                     missing = true;
