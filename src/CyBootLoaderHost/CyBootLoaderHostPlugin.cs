@@ -126,7 +126,7 @@ namespace NorleNo.Common.Tools.CyBootLoaderHost
             if (err.IsNotOk)
             {
                 // Launch failures are shown through the app's message manager; nothing is thrown.
-                bse.ErrorOpeningApplication(CyApp.GetCurrentApp().MessageManager, boot_host, err.Message);
+                CyStandardMessages.ErrorOpeningApplication(CyApp.GetCurrentApp().MessageManager, boot_host, err.Message);
             }
         }
 

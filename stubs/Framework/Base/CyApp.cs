@@ -106,7 +106,7 @@ namespace NorleNo.Common.Base
     }
 
     /// <summary>Standard messages of the framework.</summary>
-    public static class bse
+    public static class CyStandardMessages
     {
         public static void ErrorOpeningApplication(CyMessageManager messageManager, string path, string message)
         {
